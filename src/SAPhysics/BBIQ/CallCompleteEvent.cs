@@ -9,6 +9,8 @@ namespace Agilent.SAPhysics.BBIQ
 	/// </summary>
 	public delegate void CompleteEventHandler(object sender, Object outputs);
 
+	public delegate void WaitForTriggerEventHandler(object sender, EventArgs e);
+
 	public interface IBBIQEventsAlgorithm
 	{
 		void AddCompleteEventHandler(CompleteEventHandler d, Guid guid);
