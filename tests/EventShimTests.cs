@@ -7,7 +7,7 @@ using InstrumentStandIn;
 using Xunit;
 using ProbeSetupShim = Agilent.SAPhysics.ProbeSetup.EventShim1;
 
-// The BBIQ shim's ready flags and result tables are static.
+// The BBIQ shim's result tables are static.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class EventShimTests : IDisposable
@@ -58,6 +58,16 @@ public class EventShimTests : IDisposable
         return Enumerable.Range(from, count).Select(v => (float)v).ToArray();
     }
 
+    // A remote event's chunk index of count chunks, for both channels, each channel 2 * count elements long.
+    private static CompleteEventArgs Chunk(int index, int count)
+    {
+        CompleteEventArgs args = new CompleteEventArgs();
+        args.SetAcquisitionPoints(new[] { count, count });
+        args.SetChunkIndex(new[] { index, index });
+        args.SetChunkCount(new[] { count, count });
+        return args;
+    }
+
     [Fact]
     public void ChunkedDoublesAreForwardedOnceAfterChannelBsLastChunk()
     {
@@ -84,6 +94,52 @@ public class EventShimTests : IDisposable
         args = AcquireOnce(shim, Doubles(11, 6), Doubles(21, 6), 6);
         Assert.Equal(Doubles(11, 6), args.ReceiverDataChA.Take(6));
         Assert.Equal(Doubles(21, 6), args.ReceiverDataChB.Take(6));
+    }
+
+    [Fact]
+    public void EventsCarryingChunksOfBothChannelsKeepAnOffsetForEach()
+    {
+        CompleteEventHandler shim = EventShim1.Create(Handler);
+        for (int i = 0; i < 3; i++)
+        {
+            CompleteEventArgs doubles = Chunk(i, 3);
+            doubles.SetReceiverDataChA(Doubles(1 + 2 * i, 2));
+            doubles.SetReceiverDataChB(Doubles(101 + 2 * i, 2));
+            shim(m_BBIQ, doubles);
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            CompleteEventArgs floats = Chunk(i, 3);
+            floats.SetReceiverDataChAFloat(Floats(1 + 2 * i, 2));
+            floats.SetReceiverDataChBFloat(Floats(101 + 2 * i, 2));
+            shim(m_BBIQ, floats);
+        }
+
+        Assert.Equal(2, m_Received.Count);
+        Assert.Equal(Doubles(1, 6), m_Received[0].ReceiverDataChA.Take(6));
+        Assert.Equal(Doubles(101, 6), m_Received[0].ReceiverDataChB.Take(6));
+        Assert.Equal(Floats(1, 6), m_Received[1].ReceiverDataChAFloat.Take(6));
+        Assert.Equal(Floats(101, 6), m_Received[1].ReceiverDataChBFloat.Take(6));
+    }
+
+    [Fact]
+    public void ShimsOnSeparateSlotsWaitForTheirOwnChannels()
+    {
+        CompleteEventHandler first = EventShim1.Create(Handler, 3);
+        CompleteEventHandler second = EventShim1.Create(Handler, 4);
+        CompleteEventArgs args = Chunk(0, 1);
+        args.SetReceiverDataChA(Doubles(1, 2));
+        first(m_BBIQ, args);
+        args = Chunk(0, 1);
+        args.SetReceiverDataChB(Doubles(3, 2));
+        second(m_BBIQ, args);
+        Assert.Empty(m_Received);
+
+        args = Chunk(0, 1);
+        args.SetReceiverDataChB(Doubles(5, 2));
+        first(m_BBIQ, args);
+        Assert.Equal(Doubles(1, 2), m_Received.Single().ReceiverDataChA.Take(2));
+        Assert.Equal(Doubles(5, 2), m_Received.Single().ReceiverDataChB.Take(2));
     }
 
     [Fact]

@@ -16,19 +16,20 @@ namespace Agilent.SAPhysics.BBIQ
         private CompleteEventHandler m_CompleteEvent;
 
         // hashtables are used to store the final results, keyed by the array index,
-        // so that the results arrays can be re-used by later events.
-        static Hashtable m_FinalDataChAArrays = new Hashtable();
-        static Hashtable m_FinalDataChBArrays = new Hashtable();
-        static Hashtable m_FinalDataChAFloatArrays = new Hashtable();
-        static Hashtable m_FinalDataChBFloatArrays = new Hashtable();
+        // so that the results arrays can be re-used by later events; synchronized, as shims on other
+        // slots may add theirs from other threads.
+        static Hashtable m_FinalDataChAArrays = Hashtable.Synchronized(new Hashtable());
+        static Hashtable m_FinalDataChBArrays = Hashtable.Synchronized(new Hashtable());
+        static Hashtable m_FinalDataChAFloatArrays = Hashtable.Synchronized(new Hashtable());
+        static Hashtable m_FinalDataChBFloatArrays = Hashtable.Synchronized(new Hashtable());
         /// <summary>
-        /// Shared across every shim instance, so readiness from one channel's event carries over to
-        /// the next event on any shim.
+        /// Kept per shim, so readiness from one channel's event carries over to this shim's next
+        /// event only.
         /// </summary>
-        static bool[] sm_ChannelReady = new bool[2];
+        private bool[] sm_ChannelReady = new bool[2];
 
-        private int m_DestIndex;
-        private int m_DestIndexFloat;
+        private int[] m_DestIndex = new int[2];
+        private int[] m_DestIndexFloat = new int[2];
         /// <summary>
         /// Key into the static hashtables; shims built with the same index write into the same
         /// result arrays.
@@ -171,27 +172,27 @@ namespace Agilent.SAPhysics.BBIQ
         /// </summary>
         public void ChunkDoubles(Object sender, ICompleteEventArgs args, int channel)
         {
-            // Chunk zero resets the offset, so a new acquisition overwrites from the start of the
-            // reused array.
+            // Chunk zero resets the channel's offset, so a new acquisition overwrites from the start
+            // of the reused array.
             if (args.ChunkIndex[channel] == 0)
             {
-                m_DestIndex = 0;
+                m_DestIndex[channel] = 0;
             }
 
             // The last chunk copies only what is left of the expected total, for example 2000 -
             // 1800 = 200 elements.
             if (args.ChunkIndex[channel] == (args.ChunkCount[channel] - 1))
             {
-                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndex;
+                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndex[channel];
                 if (channel == 0)
                 {
                     double[] destArray = (double[])m_FinalDataChAArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex, bytes);
+                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex[channel], bytes);
                 }
                 else
                 {
                     double[] destArray = (double[])m_FinalDataChBArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex, bytes);
+                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex[channel], bytes);
                 }
                 // A channel counts as ready only after its last chunk arrives.
                 sm_ChannelReady[channel] = true;
@@ -202,43 +203,43 @@ namespace Agilent.SAPhysics.BBIQ
                 if (channel == 0)
                 {
                     double[] destArray = (double[])m_FinalDataChAArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex, args.ReceiverDataChA.Length);
-                    m_DestIndex += args.ReceiverDataChA.Length;
+                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex[channel], args.ReceiverDataChA.Length);
+                    m_DestIndex[channel] += args.ReceiverDataChA.Length;
                 }
                 else
                 {
                     double[] destArray = (double[])m_FinalDataChBArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex, args.ReceiverDataChB.Length);
-                    m_DestIndex += args.ReceiverDataChB.Length;
+                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex[channel], args.ReceiverDataChB.Length);
+                    m_DestIndex[channel] += args.ReceiverDataChB.Length;
                 }
                 //this channel is not ready yet.
             }
         }
 
         /// <summary>
-        /// Float version of the chunk assembler, with its own running offset separate from the
-        /// double one.
+        /// Float version of the chunk assembler, with its own running offsets separate from the
+        /// double ones.
         /// </summary>
         public void ChunkFloats(Object sender, ICompleteEventArgs args, int channel)
         {
             if (args.ChunkIndex[channel] == 0)
             {
-                m_DestIndexFloat = 0;
+                m_DestIndexFloat[channel] = 0;
             }
 
             if (args.ChunkIndex[channel] == (args.ChunkCount[channel] - 1))
             {
                 // Remaining element count, worked out the same way as in the double path.
-                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndexFloat;
+                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndexFloat[channel];
                 if (channel == 0)
                 {
                     float[] destArray = (float[])m_FinalDataChAFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat, bytes);
+                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat[channel], bytes);
                 }
                 else
                 {
                     float[] destArray = (float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat, bytes);
+                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat[channel], bytes);
                 }
                 sm_ChannelReady[channel] = true;
             }
@@ -247,16 +248,16 @@ namespace Agilent.SAPhysics.BBIQ
                 if (channel == 0)
                 {
                     float[] destArray = (float[])m_FinalDataChAFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat, 
+                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat[channel], 
                         args.ReceiverDataChAFloat.Length);
-                    m_DestIndexFloat += args.ReceiverDataChAFloat.Length;
+                    m_DestIndexFloat[channel] += args.ReceiverDataChAFloat.Length;
                 }
                 else
                 {
                     float[] destArray = (float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat, 
+                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat[channel], 
                         args.ReceiverDataChBFloat.Length);
-                    m_DestIndexFloat += args.ReceiverDataChBFloat.Length;
+                    m_DestIndexFloat[channel] += args.ReceiverDataChBFloat.Length;
                 }
                 //this channel is not ready yet.
             }
