@@ -167,8 +167,8 @@ namespace Agilent.SAPhysics.BBIQ
         }
 
         /// <summary>
-        /// Appends one chunk of a channel into the shared destination array at the running write
-        /// offset.
+        /// Appends one chunk of a channel into the shared destination array at that channel's running
+        /// write offset.
         /// </summary>
         public void ChunkDoubles(Object sender, ICompleteEventArgs args, int channel)
         {
