@@ -26,7 +26,7 @@ namespace Agilent.SAPhysics.BBIQ
         /// Kept per shim, so readiness from one channel's event carries over to this shim's next
         /// event only.
         /// </summary>
-        private bool[] sm_ChannelReady = new bool[2];
+        private bool[] m_ChannelReady = new bool[2];
 
         private int[] m_DestIndex = new int[2];
         private int[] m_DestIndexFloat = new int[2];
@@ -78,7 +78,7 @@ namespace Agilent.SAPhysics.BBIQ
                         {
                             double[] destArray = (double[])m_FinalDataChAArrays[m_FinalDataArrayIndex];
                             System.Array.Copy(args.ReceiverDataChA, 0, destArray, 0, args.AcquisitionPoints[0]*2);
-                            sm_ChannelReady[0] = true;
+                            m_ChannelReady[0] = true;
                         }
                     }
 
@@ -94,13 +94,13 @@ namespace Agilent.SAPhysics.BBIQ
                         {
                             double[] destArray = (double[])m_FinalDataChBArrays[m_FinalDataArrayIndex];
                             System.Array.Copy(args.ReceiverDataChB, 0, destArray, 0, args.AcquisitionPoints[1] * 2);
-                            sm_ChannelReady[1] = true;
+                            m_ChannelReady[1] = true;
                         }
                     }
 
                     // The event's data is replaced by the assembled arrays only once both channels
                     // are complete, so the handler sees full buffers.
-                    if (sm_ChannelReady[0] && sm_ChannelReady[1])
+                    if (m_ChannelReady[0] && m_ChannelReady[1])
                     {
                         args.SetReceiverDataChA((double[])m_FinalDataChAArrays[m_FinalDataArrayIndex]);
                         args.SetReceiverDataChB((double[])m_FinalDataChBArrays[m_FinalDataArrayIndex]);
@@ -120,7 +120,7 @@ namespace Agilent.SAPhysics.BBIQ
                         {
                             float[] destArray = (float[])m_FinalDataChAFloatArrays[m_FinalDataArrayIndex];
                             System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, 0, args.AcquisitionPoints[0]*2);
-                            sm_ChannelReady[0] = true;
+                            m_ChannelReady[0] = true;
                         }
                     }
 
@@ -136,11 +136,11 @@ namespace Agilent.SAPhysics.BBIQ
                         {
                             float[] destArray = (float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex];
                             System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, 0, args.AcquisitionPoints[1]*2);
-                            sm_ChannelReady[1] = true;
+                            m_ChannelReady[1] = true;
                         }
                     }
 
-                    if (sm_ChannelReady[0] && sm_ChannelReady[1])
+                    if (m_ChannelReady[0] && m_ChannelReady[1])
                     {
                         args.SetReceiverDataChAFloat((float[])m_FinalDataChAFloatArrays[m_FinalDataArrayIndex]);
                         args.SetReceiverDataChBFloat((float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex]);
@@ -148,20 +148,20 @@ namespace Agilent.SAPhysics.BBIQ
                 }
                 else // all receiver data is null, indicates no local data
                 {
-                    sm_ChannelReady[0] = true;
-                    sm_ChannelReady[1] = true;
+                    m_ChannelReady[0] = true;
+                    m_ChannelReady[1] = true;
                 }
             }
             else // IsTransparentProxy == false.
             {
-                sm_ChannelReady[0] = true;
-                sm_ChannelReady[1] = true;
+                m_ChannelReady[0] = true;
+                m_ChannelReady[1] = true;
             }
 
-            if (sm_ChannelReady[0] && sm_ChannelReady[1])
+            if (m_ChannelReady[0] && m_ChannelReady[1])
             {
-                sm_ChannelReady[0] = false;
-                sm_ChannelReady[1] = false;
+                m_ChannelReady[0] = false;
+                m_ChannelReady[1] = false;
                 m_CompleteEvent(sender, (Object)args);   //calls complete event handler
             }   
         }
@@ -195,7 +195,7 @@ namespace Agilent.SAPhysics.BBIQ
                     System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex[channel], bytes);
                 }
                 // A channel counts as ready only after its last chunk arrives.
-                sm_ChannelReady[channel] = true;
+                m_ChannelReady[channel] = true;
             }
             else
             {
@@ -241,7 +241,7 @@ namespace Agilent.SAPhysics.BBIQ
                     float[] destArray = (float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex];
                     System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat[channel], bytes);
                 }
-                sm_ChannelReady[channel] = true;
+                m_ChannelReady[channel] = true;
             }
             else
             {
