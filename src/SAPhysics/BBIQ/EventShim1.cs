@@ -183,16 +183,16 @@ namespace Agilent.SAPhysics.BBIQ
             // 1800 = 200 elements.
             if (args.ChunkIndex[channel] == (args.ChunkCount[channel] - 1))
             {
-                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndex[channel];
+                int remainingLength = args.AcquisitionPoints[channel] * 2 - m_DestIndex[channel];
                 if (channel == 0)
                 {
                     double[] destArray = (double[])m_FinalDataChAArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex[channel], bytes);
+                    System.Array.Copy(args.ReceiverDataChA, 0, destArray, m_DestIndex[channel], remainingLength);
                 }
                 else
                 {
                     double[] destArray = (double[])m_FinalDataChBArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex[channel], bytes);
+                    System.Array.Copy(args.ReceiverDataChB, 0, destArray, m_DestIndex[channel], remainingLength);
                 }
                 // A channel counts as ready only after its last chunk arrives.
                 m_ChannelReady[channel] = true;
@@ -230,16 +230,16 @@ namespace Agilent.SAPhysics.BBIQ
             if (args.ChunkIndex[channel] == (args.ChunkCount[channel] - 1))
             {
                 // Remaining element count, worked out the same way as in the double path.
-                int bytes = args.AcquisitionPoints[channel] * 2 - m_DestIndexFloat[channel];
+                int remainingLength = args.AcquisitionPoints[channel] * 2 - m_DestIndexFloat[channel];
                 if (channel == 0)
                 {
                     float[] destArray = (float[])m_FinalDataChAFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat[channel], bytes);
+                    System.Array.Copy(args.ReceiverDataChAFloat, 0, destArray, m_DestIndexFloat[channel], remainingLength);
                 }
                 else
                 {
                     float[] destArray = (float[])m_FinalDataChBFloatArrays[m_FinalDataArrayIndex];
-                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat[channel], bytes);
+                    System.Array.Copy(args.ReceiverDataChBFloat, 0, destArray, m_DestIndexFloat[channel], remainingLength);
                 }
                 m_ChannelReady[channel] = true;
             }
