@@ -284,21 +284,21 @@ namespace Agilent.SAPhysics.BBIQ
 
         // Finding an array of the same index and sufficient length allows us to re-use that array,
         // saving unnecessary memory allocations.
-        private void AllocateFinalDataArrayIfNeeded(Hashtable arrayList, int length)
+        private void AllocateFinalDataArrayIfNeeded(Hashtable arrays, int length)
         {
             // An existing array is kept when it is long enough, even if it is longer than needed.
-            if (!arrayList.ContainsKey(m_FinalDataArrayIndex))
+            if (!arrays.ContainsKey(m_FinalDataArrayIndex))
             {
-                arrayList.Add(m_FinalDataArrayIndex, new double[length]);
+                arrays.Add(m_FinalDataArrayIndex, new double[length]);
             }
             else
             {
                 // A buffer that is too short is swapped for a new one; the old array is no longer
                 // held here.
-                if (((double[])arrayList[m_FinalDataArrayIndex]).Length < length)
+                if (((double[])arrays[m_FinalDataArrayIndex]).Length < length)
                 {
-                    arrayList.Remove(m_FinalDataArrayIndex);
-                    arrayList.Add(m_FinalDataArrayIndex, new double[length]);
+                    arrays.Remove(m_FinalDataArrayIndex);
+                    arrays.Add(m_FinalDataArrayIndex, new double[length]);
                 }
             }
         }
@@ -306,18 +306,18 @@ namespace Agilent.SAPhysics.BBIQ
         /// <summary>
         /// Float counterpart of the reuse-or-grow allocation above.
         /// </summary>
-        private void AllocateFinalDataFloatArrayIfNeeded(Hashtable arrayList, int length)
+        private void AllocateFinalDataFloatArrayIfNeeded(Hashtable arrays, int length)
         {
-            if (!arrayList.ContainsKey(m_FinalDataArrayIndex))
+            if (!arrays.ContainsKey(m_FinalDataArrayIndex))
             {
-                arrayList.Add(m_FinalDataArrayIndex, new float[length]);
+                arrays.Add(m_FinalDataArrayIndex, new float[length]);
             }
             else
             {
-                if (((float[])arrayList[m_FinalDataArrayIndex]).Length < length)
+                if (((float[])arrays[m_FinalDataArrayIndex]).Length < length)
                 {
-                    arrayList.Remove(m_FinalDataArrayIndex);
-                    arrayList.Add(m_FinalDataArrayIndex, new float[length]);
+                    arrays.Remove(m_FinalDataArrayIndex);
+                    arrays.Add(m_FinalDataArrayIndex, new float[length]);
                 }
             }
         }
