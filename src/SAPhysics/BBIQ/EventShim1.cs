@@ -162,7 +162,7 @@ namespace Agilent.SAPhysics.BBIQ
             {
                 m_ChannelReady[0] = false;
                 m_ChannelReady[1] = false;
-                m_CompleteEvent(sender, (Object)args);   //calls complete event handler
+                m_CompleteEvent(sender, args);   //calls complete event handler
             }   
         }
 
